@@ -218,7 +218,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 this.scanFileSize   = this.scanReader.BaseStream.Length;
 
                 this.headerInfo.Read(this.scanReader);
-                if (this.headerInfo.FileType != MSFILE_TYPE.MSScan)
+                if (this.headerInfo.FileType != FileType.MSScanFile)
                 {
                     string message  = string.Format(
                                         System.Globalization.CultureInfo.CurrentUICulture,

@@ -146,9 +146,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     /// </summary>
     public void CloseDataFile()
     {
-      // The scan data object is disposed but kept in the field, so a later OpenDataFile reuses the
-      // same instance through ReadFromFile.
+      // The scan data object is disposed and replaced by a fresh one, so a later OpenDataFile
+      // reads into an instance that holds nothing of the closed file.
       scanData.Dispose();
+      scanData = new MSScanData();
       isOpen = false;
     }
 
@@ -304,7 +305,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
           msTree.Header.NonMSDataPresent = true;
 
           SignalConverter monitorConversion = new SignalConverter(this.DataFileName, nonMSTree);
-          List<string> deviceList = xmlReader.GetDetectorDeviceList();
+          List<string> deviceList = new List<string>(xmlReader.GetDetectorDeviceList());
           // Each device has its signals converted before its non-MS spectra; both go into the
           // shared non-MS tree.
           foreach (string deviceKey in deviceList)

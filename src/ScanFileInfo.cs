@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agilent.MassSpectrometry.DataAnalysis;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Properties;
 
@@ -300,6 +301,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       }
       MergeScanTypes();
       totalScansPresent = scanData.ScanRecords.Count;
+      deviceType = (DeviceType)scanData.ScanHeader.DeviceType;
+      spectrumFormat = scanData.ScanHeader.GetSpectrumFormat(0).MSStorageMode;
     }
 
     void ProcessScanRecord(ScanRecord scanRecord)
@@ -311,6 +314,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       {
         scanMethodNumbers.Add(scanRecord.ScanMethodID);
       }
+      double[] mzValues = scanRecord.SpectrumData.MZValues;
+      if (mzValues.Length > 0)
+      {
+        mzScanRange = WidenRange(mzScanRange, new MinMaxRange(mzValues.Min(), mzValues.Max()));
+      }
       MsMsScanRecord ms2Record = scanRecord as MsMsScanRecord;
       if (ms2Record != null)
       {
@@ -319,6 +327,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
           simIons.Add(ms2Record.MzOfInterest);
         }
+        AddOnce(collisionEnergies, ms2Record.CollisionEnergy);
+        AddOnce(fragmentorVoltages, ms2Record.Fragmentor);
         SpectrumData specData = ms2Record.SpectrumData;
         // Stepped spectra add no transitions. For any other spectrum, each m/z gives one range
         // from the ion of interest to that m/z. For example, ion 300 with m/z 150 and 200 gives
@@ -373,8 +383,40 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             mrmTransitions.Add(r);
           }
         }
+        foreach (double d in sfi.collisionEnergies)
+        {
+          AddOnce(collisionEnergies, d);
+        }
+        foreach (double d in sfi.fragmentorVoltages)
+        {
+          AddOnce(fragmentorVoltages, d);
+        }
+        mzScanRange = WidenRange(mzScanRange, sfi.mzScanRange);
 
       }
+    }
+
+    /// <summary>
+    /// Adds the value unless the list holds it already.
+    /// </summary>
+    static void AddOnce(ICoreList<double> list, double value)
+    {
+      if (!list.Contains(value))
+      {
+        list.Add(value);
+      }
+    }
+
+    /// <summary>
+    /// The smallest range that holds both ranges; an empty range adds nothing.
+    /// </summary>
+    static IRange WidenRange(IRange range, IRange other)
+    {
+      if (range.IsEmpty() || other.IsEmpty())
+      {
+        return range.IsEmpty() ? other : range;
+      }
+      return new MinMaxRange(Math.Min(range.Start, other.Start), Math.Max(range.End, other.End));
     }
 
     /// <summary>

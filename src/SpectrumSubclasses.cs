@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Agilent.MassSpectrometry.DataAnalysis;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Database;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.IndexedData;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative

@@ -62,19 +62,21 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 							// wrong-sized buffer.
 							numBytes = checked(numDataPoints * 
 								Marshal.SizeOf(typeof(float)));
+							// The floats are read as floats, then widened into the double array.
+							float[] floatArray = new float[numDataPoints];
+							ReadArrayBytes(floatArray, numBytes, br);
+							System.Array.Copy(floatArray, xArray, numDataPoints);
 							break;
 						case DataFileValueDataType.Float64Bit:
 							numBytes = checked(numDataPoints * 
 								Marshal.SizeOf(typeof(double)));
+							ReadArrayBytes(xArray, numBytes, br);
 							break;
 						default:
 							throw new System.ApplicationException(
 								"Unsupported X data type: " + 
 								pointValueFormat.DataType);
 					}
-					// The buffer is copied raw into a double array, so Float32Bit bytes are not
-					// converted to doubles here.
-					ReadArrayBytes(xArray, numBytes, br);
 
 					break;
 
