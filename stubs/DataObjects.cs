@@ -59,9 +59,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
       get { return this.store.Count; }
     }
 
-    public string Title { get; set; }
+    public string Title { get; protected set; }
 
-    public IDescription Description { get; set; }
+    public IDescription Description { get; protected set; }
 
     public DrawingMode DefaultDrawingMode { get; set; }
 
@@ -138,8 +138,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
     private double[] xArray = new double[0];
     private double[] yArray = new double[0];
 
-    public int Count { get; private set; }
-
     public double[] XArray
     {
       get { return this.xArray; }
@@ -154,7 +152,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
     {
       this.xArray = xArray;
       this.yArray = yArray;
-      this.Count = count;
     }
   }
 

@@ -129,7 +129,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
   public interface IAcqMetaData
   {
-    int Count { get; }
     double[] XArray { get; }
     void SetData(double[] xArray, double[] yArray, int count);
   }
