@@ -213,11 +213,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
       MemoryStream data = new MemoryStream();
       BinaryWriter dw = new BinaryWriter(data);
       MemoryStream dir = new MemoryStream();
-      BinaryWriter cw = new BinaryWriter(dir);
-      cw.Write(0);
-      cw.Write(new byte[64]);
-      cw.Write(1);
-      cw.Write(1);
+      BinaryWriter cw = StartDirectory(dir);
       cw.Write(signals.Length);
       foreach (TestSignal signal in signals)
       {
@@ -247,6 +243,17 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
       File.WriteAllBytes(Path.Combine(this.AcqData, deviceKey + ".cg"), data.ToArray());
     }
 
+    /// <summary>A device directory file starts with a type code, 64 checksum bytes and two ints of 1.</summary>
+    private static BinaryWriter StartDirectory(MemoryStream stream)
+    {
+      BinaryWriter writer = new BinaryWriter(stream);
+      writer.Write(0);
+      writer.Write(new byte[64]);
+      writer.Write(1);
+      writer.Write(1);
+      return writer;
+    }
+
     private static void WriteSignalFormat(BinaryWriter writer, int id, double scale, DataFileValueDataType type, PointValueStorageScheme scheme)
     {
       writer.Write(id);
@@ -265,11 +272,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
       MemoryStream data = new MemoryStream();
       BinaryWriter dw = new BinaryWriter(data);
       MemoryStream dir = new MemoryStream();
-      BinaryWriter sw = new BinaryWriter(dir);
-      sw.Write(0);
-      sw.Write(new byte[64]);
-      sw.Write(1);
-      sw.Write(1);
+      BinaryWriter sw = StartDirectory(dir);
       sw.Write(0);
       sw.Write(scanTimes.Length);
       sw.Write(0d);
