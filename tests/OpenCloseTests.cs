@@ -44,7 +44,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
 
       string noPeaks = ThreeScans().Write();
       File.Delete(Path.Combine(noPeaks, "AcqData", "MSPeak.bin"));
-      Assert.StartsWith("No matching", OpenError(noPeaks).Message);
+      Assert.Matches("^No matching .* spectrum file has been found in the specified .* sample directory$", OpenError(noPeaks).Message);
 
       string noSchema = ThreeScans().Write();
       File.Delete(Path.Combine(noSchema, "AcqData", "MSScan.xsd"));
