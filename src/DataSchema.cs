@@ -576,9 +576,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 case DataFileValueDataType.Double:
                     ReadAbundanceAsDouble(mzReader, startValue, endValue, pointCount);
                     break;
-                // An unknown abundance type leaves spectrumData unchanged, which may still hold a
-                // previous spectrum.
                 default:
+                    ThrowUnsupportedDataFormat(spectrumFormat.PointValueFormats);
                     break;
             }
         }
@@ -736,6 +735,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 ScanRecordField fieldType = scanRecordField;
                 switch (fieldType)
                 {
+                    case ScanRecordField.CalibrationID:
+                        reader.ReadInt32();
+                        break;
                     case ScanRecordField.CycleNumber:
                         cycleNumber = reader.ReadInt32();
                         break;
@@ -789,6 +791,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                         break;
                     case ScanRecordField.DDScanParamMz:
                         reader.ReadDouble();
+                        break;
+                    case ScanRecordField.ChromScaleFactor:
+                        reader.ReadSingle();
                         break;
                     case ScanRecordField.MassCalOffset:
                         // Offsets are 8 bytes wide, unlike the 4-byte integer flags around them.

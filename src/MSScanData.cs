@@ -278,14 +278,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             string peakPath     = System.IO.Path.Combine(this.dataDirectory, PEAK_FILE);
             string profilePath  = System.IO.Path.Combine(this.dataDirectory, PRO_FILE);
 
-            // Only one spectrum file is opened: the peak file when present, otherwise the profile
-            // file. GetMzReader returns null for the storage mode whose file was not opened.
+            // Each spectrum file present is opened. GetMzReader returns null for the storage mode
+            // whose file is absent.
             if (System.IO.File.Exists(peakPath))
             {
                 this.peakReader = this.CreateBinaryReaderFromMemory(peakPath);
                 this.ReadMZHeader(this.peakReader);
             }
-            else if (System.IO.File.Exists(profilePath))
+            if (System.IO.File.Exists(profilePath))
             {
                 this.profileReader = this.CreateBinaryReaderFromMemory(profilePath);
                 this.ReadMZHeader(this.profileReader);
@@ -685,10 +685,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 switch (each)
                 {
-                    // Both the calibration ID and the cycle number are stored into cycleNumber.
-                    // Whichever of the two comes later in the schema wins.
                     case ScanRecordField.CalibrationID:
-                        this.cycleNumber    = reader.ReadInt32();
+                        reader.ReadInt32();
                         break;
                     case ScanRecordField.CycleNumber:
                         this.cycleNumber    = reader.ReadInt32();
@@ -752,6 +750,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                         break;
                     case ScanRecordField.NumOfActualsPerScan:
                         reader.ReadInt64();
+                        break;
+                    case ScanRecordField.DDScanID:
+                        reader.ReadInt32();
+                        break;
+                    case ScanRecordField.DDScanParamMz:
+                        reader.ReadDouble();
                         break;
 
                     default:

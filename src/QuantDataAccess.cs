@@ -755,8 +755,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     }
 
     /// <summary>
-    /// After Clear the internal ScanFileInfo property returns null until MSScanFileInformation is
-    /// read again, so IsMSDataPresent and IsNonMSDataPresent would fail in between.
+    /// After Clear the scan file information is empty until it is filled again.
     /// </summary>
     public void Clear()
     {
@@ -865,7 +864,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
     internal ScanFileInfo ScanFileInfo
     {
-      get { return this.scanFileInfo; }
+      get { return (ScanFileInfo)this.MSScanFileInformation; }
     }
   }
 }

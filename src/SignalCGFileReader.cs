@@ -20,7 +20,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             m_deviceFile = Path.Combine(sampleDirPath, @"AcqData/" + deviceKey + ".cg");
             // The file is opened in the constructor, so construction throws if the .cg file is
             // missing, and the handle stays open until Dispose.
-            m_br = new BinaryReader(new FileStream(m_deviceFile, FileMode.Open));
+            m_br = new BinaryReader(new FileStream(m_deviceFile, FileMode.Open, FileAccess.Read, FileShare.Read));
         }
 
         public void ReadSignalChromatogram(SignalInfo signalInfo, out double[] xArray, out float[] yArray)

@@ -270,7 +270,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 case MSScanType.NeutralLoss:
                     sb.Append(" Neutral Loss ");
                     AddScanRangeToTitle(sb, specFilter, scanCount);
-                    sb.Append(" NG ");
+                    sb.Append(" NL ");
                     break;
                 case MSScanType.NeutralGain:
                     sb.Append(" Neutral Gain ");
@@ -401,7 +401,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
     /// <summary>
     /// Selects scan records by retention time, scan type, polarity and the record's own check.
-    /// Includes(double) accepts every m/z, so an accepted scan keeps all its points.
+    /// Includes(double) accepts the m/z values inside the mass range.
     /// </summary>
     internal class SpectrumFilter : MzFilterBase
     {
@@ -509,7 +509,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
         internal override bool Includes(double mz)
         {
-            return true;
+            return mzRange.Contains(mz);
         }
     }
 

@@ -309,23 +309,23 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       return totalAbundance;
     }
 
-    /// <summary>
-    /// specFilter is not consulted here; every point is added.
-    /// </summary>
     internal override void AccumulateSpectrum(Dictionary<double, double> spectrum, SpectrumFilter specFilter)
     {
       double mzOfInterest = mzStart;
       int index = 0;
       while (index < this.Count)
       {
-        double curAbd = 0;
-        if (spectrum.TryGetValue(mzOfInterest, out curAbd))
+        if (specFilter.Includes(mzOfInterest))
         {
-          spectrum[mzOfInterest] = (curAbd + this[index]);
-        }
-        else
-        {
-          spectrum.Add(mzOfInterest, this[index]);
+          double curAbd = 0;
+          if (spectrum.TryGetValue(mzOfInterest, out curAbd))
+          {
+            spectrum[mzOfInterest] = (curAbd + this[index]);
+          }
+          else
+          {
+            spectrum.Add(mzOfInterest, this[index]);
+          }
         }
         index++;
         // m/z is built by repeated addition, so after many steps a key can differ in its last bits

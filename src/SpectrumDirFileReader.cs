@@ -33,7 +33,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 if (File.Exists(m_deviceFile))
                 {
 
-                    using (FileStream fst = new FileStream(m_deviceFile, FileMode.Open))
+                    using (FileStream fst = new FileStream(m_deviceFile, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         using (BinaryReader br = new BinaryReader(fst))
                         {

@@ -21,7 +21,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 				@"AcqData/" + deviceKey + ".sp");
 			// FileMode.Open throws if the file is absent, so construction fails rather than
 			// yielding a reader with no file.
-			m_br = new BinaryReader(new FileStream(m_deviceFile, FileMode.Open));
+			m_br = new BinaryReader(new FileStream(m_deviceFile, FileMode.Open, FileAccess.Read, FileShare.Read));
 		}
 
 		internal void ReadSpectrum(SpectrumHeader header, 
@@ -61,11 +61,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 		}
 
 		/// <summary>
-		/// Only closes when disposing is true; a second call would find m_br already null.
+		/// Only closes when disposing is true; a second call finds m_br already null and does
+		/// nothing.
 		/// </summary>
 		protected void Dispose(bool disposing) 
 		{
-			if(disposing) 
+			if(disposing && m_br != null)
 			{
 				m_br.Close();
 				m_br = null;				

@@ -195,9 +195,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 		private static void ReadArrayBytes(System.Array temp, 
 			int numBytes, BinaryReader br)
 		{
-			byte[] tempBytes = new byte[numBytes];
-			// The count returned by Read is ignored; a short read leaves trailing bytes zero.
-			br.Read(tempBytes, /*index*/ 0, numBytes);
+			byte[] tempBytes = br.ReadBytes(numBytes);
+			// A short read means the file ended early.
+			if(tempBytes.Length < numBytes)
+			{
+				throw new EndOfStreamException();
+			}
 			System.Buffer.BlockCopy(tempBytes, /*src offset*/ 0, 
 				temp, /*dest offset*/ 0, numBytes);
 		}

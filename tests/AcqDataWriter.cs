@@ -56,6 +56,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
     /// <summary>Stepped profile spectra in MSProfile.bin instead of peaks in MSPeak.bin.</summary>
     public bool Profile;
     public bool WithCycleNumber;
+    /// <summary>Fields written after the cycle number in every record, each with its value (int, float or double).</summary>
+    public List<(string Name, object Value)> ExtraFields = new List<(string, object)>();
     public int FileTypeCode = MSScanFileCode;
     public DeviceType MSDevice = DeviceType.TandemQuadrupole;
 
@@ -91,6 +93,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
       {
         fields.Insert(1, "CycleNumber");
       }
+      fields.InsertRange(this.WithCycleNumber ? 2 : 1, this.ExtraFields.Select(f => f.Name));
       File.WriteAllText(Path.Combine(this.AcqData, "MSScan.xsd"),
         "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
         "  <xs:complexType name=\"ScanRecordType\">\n    <xs:sequence>\n" +
@@ -136,6 +139,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         {
           sw.Write(scan.Cycle);
         }
+        this.ExtraFields.ForEach(f => sw.Write((dynamic)f.Value));
         sw.Write((int)scan.Polarity);
         sw.Write(scan.MzOfInterest);
         sw.Write(scan.CollisionEnergy);

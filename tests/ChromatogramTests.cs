@@ -43,16 +43,24 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
       Assert.False(((IMSChromDescription)tic.Description).IsCycleSummed);
     }
 
-    [Fact]
-    public void TicIsSummedPerCycle()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TicIsSummedPerCycle(bool cycleField)
     {
-      AcqDataWriter writer = new AcqDataWriter()
+      AcqDataWriter writer = new AcqDataWriter { WithCycleNumber = cycleField }
         .Add(1.0, new[] { 100d }, new[] { 10f }, methodId: 1)
-        .Add(1.2, new[] { 100d }, new[] { 20f }, methodId: 2)
+        .Add(1.2, new[] { 100d }, new[] { 20f }, MSScanType.MRM, methodId: 2, mzOfInterest: 300)
         .Add(2.0, new[] { 100d }, new[] { 30f }, methodId: 1)
-        .Add(2.2, new[] { 100d }, new[] { 40f }, methodId: 2);
+        .Add(2.2, new[] { 100d }, new[] { 40f }, MSScanType.MRM, methodId: 2, mzOfInterest: 300);
+      if (cycleField)
+      {
+        // Cycles from the record, with fields between it and the polarity that each record type reads past.
+        writer.ExtraFields.AddRange(new (string, object)[] { ("CalibrationID", 9), ("ChromScaleFactor", 1f), ("DDScanID", 3), ("DDScanParamMz", 0d) });
+        writer.Scans.ForEach(scan => scan.Cycle = scan.Time < 2 ? 5 : 6);
+      }
 
-      IChromatogram tic = Read(Open(writer), ChromType.TIC);
+      IChromatogram tic = Read(Open(writer), ChromType.TIC, mzOfInterest: new MinMaxRange(0, 1000));
 
       Assert.Equal(2, tic.Count);
       Assert.Equal(1.1, tic.XYStore.XArray[0], 9);
@@ -62,14 +70,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void EicSumsTheAbundancesInItsRangesFromPeaksAndSteppedProfiles(bool profile)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(true, true)]
+    public void EicSumsTheAbundancesInItsRangesFromPeaksAndSteppedProfiles(bool profile, bool peakFileToo)
     {
       double[] mz = { 100, 101, 102, 103 };
       AcqDataWriter writer = new AcqDataWriter { Profile = profile }
         .Add(1, mz, new[] { 1f, 2f, 4f, 8f })
         .Add(2, mz, new[] { 16f, 32f, 64f, 128f });
+      if (peakFileToo)
+      {
+        System.IO.File.WriteAllBytes(System.IO.Path.Combine(writer.AcqData, "MSPeak.bin"), new byte[68]);
+      }
 
       IChromatogram eic = Read(Open(writer), ChromType.EICReference, mzRange: new MinMaxRange(100.5, 102.5));
 

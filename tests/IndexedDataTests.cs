@@ -1,5 +1,8 @@
 using System;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
@@ -49,12 +52,43 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
       }
     }
 
+    /// <summary>
+    /// Makes the files read-only while the action runs: the mode bits, and the immutable attribute
+    /// where chattr can set it, since the bits don't stop root.
+    /// </summary>
+    private static void WhileReadOnly(string[] files, Action action)
+    {
+      Array.ForEach(files, file => File.SetAttributes(file, FileAttributes.ReadOnly));
+      Chattr("+i", files);
+      try
+      {
+        action();
+      }
+      finally
+      {
+        Chattr("-i", files);
+      }
+    }
+
+    private static void Chattr(string flag, string[] files)
+    {
+      try
+      {
+        using Process chattr = Process.Start("chattr", files.Prepend(flag));
+        chattr.WaitForExit();
+      }
+      catch (Win32Exception)
+      {
+      }
+    }
+
     [Fact]
     public void ConversionWritesScansSignalsAndSpectraIntoTheTree()
     {
       QuantDataAccess access = ChromatogramTests.Open(WithDetector());
 
-      Assert.True(access.ConvertToIndexedData(true));
+      WhileReadOnly(Directory.GetFiles(Path.Combine(access.DataFileName, "AcqData"), "VWD1.*"),
+        () => Assert.True(access.ConvertToIndexedData(true)));
 
       using BinaryReader reader = new BinaryReader(File.OpenRead(Path.Combine(access.DataFileName, "AcqData", "MSTree2.bin")));
       AssertHeader(reader);
