@@ -108,8 +108,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // calculate sum of RTs in a cycle
                 foreach (double tValue in rtList)
                 {
-                    double t = (double)tValue;
-                    timeSum += t;
+                    timeSum += tValue;
                 }
                 // A key always has at least one time, since a list is created only together with
                 // its first entry, so Count is never zero here.
@@ -118,8 +117,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // calculate sum of abundance in a cycle
                 foreach (double abundValue in abundanceList)
                 {
-                    double a = (double)abundValue;
-                    sum += a;
+                    sum += abundValue;
                 }
                 abundanceSums.Add(sum);
             }

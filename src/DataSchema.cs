@@ -732,8 +732,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // later read.
             foreach (ScanRecordField scanRecordField in scanData.ScanRecordSchema.Fields)
             {
-                ScanRecordField fieldType = scanRecordField;
-                switch (fieldType)
+                switch (scanRecordField)
                 {
                     case ScanRecordField.CalibrationID:
                         reader.ReadInt32();

@@ -547,8 +547,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // spectrum per scan gives 10000/148 = 67 records, and (10000 - 67*96)/(52*67) = 1
             // point, doubled to 2.
             long fileDataBytes  = this.scanFileSize - this.headerInfo.ScanRecordOffset;
-            int recordBytes     = 96 + this.headerInfo.ScanRecordPadding;
-            int fullRecordBytes = recordBytes + 52 * this.headerInfo.NumSpectraPerScan;
+            int recordBytes     = ScanRecord.MRM_SCAN_RECORD_SIZE_IN_BYTES + this.headerInfo.ScanRecordPadding;
+            int fullRecordBytes = recordBytes + ScanRecord.SPECTRUM_RECORD_SIZE_IN_BYTES * this.headerInfo.NumSpectraPerScan;
             scanRecordCount     = (int)(fileDataBytes / fullRecordBytes);
             // At least one record is always assumed, so the division below never divides by zero
             // and the list capacity is never zero.

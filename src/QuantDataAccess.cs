@@ -270,7 +270,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     public bool OpenDataFile(string dataDir, bool bOptimizeFileHandling)
     {
       // The optimize flag is ignored, so both overloads behave the same.
-      return ((IDataAccess)this).OpenDataFile(dataDir);
+      return OpenDataFile(dataDir);
     }
 
     /// <summary>
@@ -750,7 +750,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
           scanFileInfo = new ScanFileInfo();
         }
 
-        return scanFileInfo as IBDAMSScanFileInformation;
+        return scanFileInfo;
       }
     }
 

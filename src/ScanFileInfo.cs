@@ -208,7 +208,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     {
       ScanFileInfo[] array = new ScanFileInfo[scanTypeInfo.Count];
       scanTypeInfo.Values.CopyTo(array, 0);
-      return (IBDAMSScanTypeInformation[])array;
+      return array;
     }
 
     /// <summary>
@@ -335,12 +335,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         // (300,150) and (300,200).
         if (!(specData is SteppedSpectrumData))
         {
-          foreach (double d in specData.MZValues)
+          foreach (double mz in specData.MZValues)
           {
-            double mz = (double)d;
             IRange range = new MinMaxRange(ms2Record.MzOfInterest, mz);
-            ((IUnitsAndPrecision)range).DataUnit = DataUnit.NumOfMolecules;
-            ((IUnitsAndPrecision)range).DataValueType = DataValueType.Int;
+            range.DataUnit = DataUnit.NumOfMolecules;
+            range.DataValueType = DataValueType.Int;
             if (!mrmTransitions.Contains(range))
             {
               mrmTransitions.Add(range);
@@ -370,10 +369,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         }
         foreach (double d in sfi.simIons)
         {
-          double v = (double)d;
-          if (!simIons.Contains(v))
+          if (!simIons.Contains(d))
           {
-            simIons.Add(v);
+            simIons.Add(d);
           }
         }
         foreach (IRange r in sfi.mrmTransitions)

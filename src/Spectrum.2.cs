@@ -551,7 +551,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     if (scanData.ScanRecords.Count > 0)
                     {
                         ScanRecord scanRecord = scanData.ScanRecords[0];  // can't assume the 1st one is +, it is not true
-                        bPlus = ((int)scanRecord.IonPolarity == (int)IonPolarity.Plus);
+                        bPlus = (scanRecord.IonPolarity == (int)IonPolarity.Plus);
                     }
                     break;
             }
@@ -565,7 +565,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
             }
             string scanName = null;
-            if ((int)MSScanType.MRM == (int)scanType) // special case
+            if (MSScanType.MRM == scanType) // special case
             {
                 scanName = "MRM";
             }

@@ -29,8 +29,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 		/// </summary>
 		public SpectrumHeader(BinaryReader br)
 		{
-			int fileTypeInt = br.ReadInt32();
-			m_fileType = (FileType)fileTypeInt;
+			m_fileType = (FileType)br.ReadInt32();
 			// Always consumes 64 bytes here, whether or not they are checked, so the fields after
 			// it stay aligned.
 			m_checkSum = br.ReadBytes(NUM_CHECKSUM_BYTES);
@@ -52,8 +51,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 					m_numSpectrumFormats);
 			}
 			m_spectrumId = br.ReadInt32();
-			int samplingTypeInt32 = br.ReadInt32();
-			m_samplingType = (XSamplingType)samplingTypeInt32;
+			m_samplingType = (XSamplingType)br.ReadInt32();
 			int xyOrdinateVals = br.ReadInt32();
 			// Each point must carry exactly an x and a y value, matching the two
 			// SignalPointValueFormat blocks that follow.

@@ -55,14 +55,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 if (specFilter.Includes(zVal = mz[i]))
                 {
                     double dblExist = 0;
-                    bool bExist = spectrum.TryGetValue(zVal, out dblExist);
-                    if (bExist)
+                    if (spectrum.TryGetValue(zVal, out dblExist))
                     {
                         spectrum[zVal] = dblExist + abundance[i];
                     }
                     else
                     {
-                        spectrum.Add(zVal, (double)abundance[i]);
+                        spectrum.Add(zVal, abundance[i]);
                     }
                 }
             }
@@ -209,8 +208,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 if (specFilter.Includes(zVal = mz[i]))
                 {
                     double dblExist = 0;
-                    bool bExist = spectrum.TryGetValue(zVal, out dblExist);
-                    if (bExist)
+                    if (spectrum.TryGetValue(zVal, out dblExist))
                     {
                         spectrum[zVal] = dblExist + abundance[i];
                     }

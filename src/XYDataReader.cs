@@ -54,7 +54,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 					
 					
 				case PointValueStorageScheme.XArray:
-					numBytes = 0;
 					switch(pointValueFormat.DataType)
 					{
 						case DataFileValueDataType.Float32Bit:
@@ -145,7 +144,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			ReadArrayBytes(temp, numBytes, br);
 			for(int i = 0; i < numPoints; i++)
 			{
-				array[i] = (float)temp[i];
+				array[i] = temp[i];
 			}		
 		}
 
@@ -157,7 +156,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			ReadArrayBytes(temp, numBytes, br);
 			for(int i = 0; i < numPoints; i++)
 			{
-				array[i] = (float)temp[i];
+				array[i] = temp[i];
 			}		
 		}
 
@@ -169,7 +168,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			ReadArrayBytes(temp, numBytes, br);
 			for(int i = 0; i < numPoints; i++)
 			{
-				array[i] = (float)temp[i];
+				array[i] = temp[i];
 			}						
 		}
 
