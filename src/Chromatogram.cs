@@ -56,8 +56,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 {
                     // Scans are grouped by cycle number; all passing scans of one cycle are later
                     // collapsed into a single point.
-                    int i = scanRecord.CycleNumber;
-                    if (!rtMap.ContainsKey(i))
+                    int cycleNumber = scanRecord.CycleNumber;
+                    if (!rtMap.ContainsKey(cycleNumber))
                     {
                         // listCapacity counts the scans in the cycle just finished, so each new
                         // cycle's lists start sized to the largest cycle seen so far.
@@ -68,15 +68,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                         List<double> abundance = new List<double>(maxCapacity);
                         rt.Add(scanRecord.ScanTime);
                         abundance.Add(GetYValue(scanRecord, chromFilter));
-                        rtMap.Add(i, rt);
-                        abundanceMap.Add(i, abundance);
+                        rtMap.Add(cycleNumber, rt);
+                        abundanceMap.Add(cycleNumber, abundance);
                         // Reset because this new cycle starts with one scan.
                         listCapacity = 1;
                     }
                     else
                     {
-                        rtMap[i].Add(scanRecord.ScanTime);
-                        abundanceMap[i].Add(GetYValue(scanRecord, chromFilter));
+                        rtMap[cycleNumber].Add(scanRecord.ScanTime);
+                        abundanceMap[cycleNumber].Add(GetYValue(scanRecord, chromFilter));
                         listCapacity++;
                     }
                 }

@@ -15,7 +15,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     /// </summary>
     internal class ChromatogramFilter : MzFilterBase
     {
-        private DoubleSet mzOfinterestFilter;
+        private DoubleSet mzOfInterestFilter;
         private DoubleRange scanTimeFilter;
         private DoubleSet mzFilter;
         private IonPolarity ionPolarity;
@@ -28,7 +28,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // The default time range covers every non-negative scan time, so no scan is dropped by
             // time alone.
             this.scanTimeFilter = new DoubleRange(0.0, double.MaxValue);
-            this.mzOfinterestFilter = new DoubleSet();
+            this.mzOfInterestFilter = new DoubleSet();
             this.mzFilter = new DoubleSet();
             // Set through SetIonPolarity so the cached int value always matches the enum.
             this.SetIonPolarity(IonPolarity.Unassigned);
@@ -39,7 +39,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         internal ChromatogramFilter(IPSetExtractChrom pset)
         {
             this.scanTimeFilter = new DoubleRange(pset.ScanRange);
-            this.mzOfinterestFilter = new DoubleSet(pset.MzOfInterestFilter);
+            this.mzOfInterestFilter = new DoubleSet(pset.MzOfInterestFilter);
             this.mzFilter = new DoubleSet(pset.IncludeMassRanges);
             this.SetIonPolarity(pset.IonPolarityFilter);
             this.scanType = pset.MSScanTypeFilter;
@@ -48,7 +48,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             this.scanTypeValue = (int)scanType;
         }
 
-        internal DoubleSet MzOfinterestFilter { get { return this.mzOfinterestFilter; } }
+        internal DoubleSet MzOfInterestFilter { get { return this.mzOfInterestFilter; } }
         internal DoubleRange ScanTimeFilter { get { return this.scanTimeFilter; } }
         internal DoubleSet MzFilter { get { return this.mzFilter; } }
         internal IonPolarity IonPolarity { get { return this.ionPolarity; } }
@@ -56,9 +56,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         internal MSScanType ScanType { get { return this.scanType; } }
         internal int ScanTypeValue { get { return this.scanTypeValue; } }
 
-        internal void AddMzOfinterest(DoubleRange mzOfInterestRange)
+        internal void AddMzOfInterest(DoubleRange mzOfInterestRange)
         {
-            this.mzOfinterestFilter.Add(mzOfInterestRange);
+            this.mzOfInterestFilter.Add(mzOfInterestRange);
         }
 
         internal void AddMzRange(DoubleRange mzRange)
@@ -92,7 +92,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
         internal override bool Includes(double mzPoint)
         {
-            // Only mzFilter is consulted here; mzOfinterestFilter is not used by this check.
+            // Only mzFilter is consulted here; mzOfInterestFilter is not used by this check.
             return this.mzFilter.Contains(mzPoint);
         }
     }

@@ -115,7 +115,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         internal int Load(MSScanData scanData)
         {
             BinaryReader reader = scanData.ScanReader;
-            int maxAbundance;
+            int maxPointCount;
             try
             {
                 // Required fields come first, then the schema-driven optional fields, then
@@ -140,8 +140,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             // Spectrum reading sits outside the try above because ReadSpectrum reports its own
             // end-of-stream error with the spectrum ID.
-            maxAbundance = ReadSpectrum(scanData);
-            return maxAbundance;
+            maxPointCount = ReadSpectrum(scanData);
+            return maxPointCount;
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // Stays -1 in the error message if the stream ends before the first spectrum ID is
             // read.
             int spectrumID = -1;
-            int maxAbundance = 0;
+            int maxPointCount = 0;
             int numSpectraPerScan = scanData.ScanHeader.NumSpectraPerScan;
             try
             {
@@ -210,9 +210,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     spectrumID = reader.ReadInt32();
                     // Absolute position of this spectrum's points in the point stream, used by the
                     // point readers to seek there.
-                    long d2Offset = reader.ReadInt64();
+                    long pointOffset = reader.ReadInt64();
                     reader.ReadInt32();
-                    int numterms = reader.ReadInt32();
+                    int pointCount = reader.ReadInt32();
                     reader.ReadDouble();
                     reader.ReadDouble();
                     reader.ReadDouble();
@@ -230,30 +230,29 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                         switch (spectrumFormat.XSamplingType)
                         {
                             case XSamplingType.Stepped:
-                                ReadSteppedMzSequence(spectrumFormat, mzReader, d2Offset, numterms);
+                                ReadSteppedMzSequence(spectrumFormat, mzReader, pointOffset, pointCount);
                                 break;
                             case XSamplingType.Sparse:
-                                ReadMzPoints(spectrumFormat, mzReader, d2Offset, numterms);
+                                ReadMzPoints(spectrumFormat, mzReader, pointOffset, pointCount);
                                 // Sparse, even and padded sampling all store explicit m/z values,
                                 // so they share one reader; only stepped sampling stores a start
                                 // and end instead.
                                 break;
                             case XSamplingType.Even:
-                                ReadMzPoints(spectrumFormat, mzReader, d2Offset, numterms);
+                                ReadMzPoints(spectrumFormat, mzReader, pointOffset, pointCount);
                                 break;
                             case XSamplingType.Padded:
-                                ReadMzPoints(spectrumFormat, mzReader, d2Offset, numterms);
+                                ReadMzPoints(spectrumFormat, mzReader, pointOffset, pointCount);
                                 break;
                             default:
                                 throw new ApplicationException(string.Format(System.Globalization.CultureInfo.CurrentUICulture,Properties.Resources.Msg_BadSamplingType, spectrumFormat.XSamplingType));
                         }
                     }
 
-                    // The returned value is the largest point count, not an intensity, despite the
-                    // name maxAbundance.
-                    if (maxAbundance < numterms)
+                    // The returned value is the largest point count.
+                    if (maxPointCount < pointCount)
                     {
-                        maxAbundance = numterms;
+                        maxPointCount = pointCount;
                     }
                 }
             }
@@ -262,7 +261,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 throw new ApplicationException(string.Format(System.Globalization.CultureInfo.CurrentUICulture, Properties.Resources.Msg_EOFInSpectrumRecord, this.scanID, spectrumID));
             }
 
-            return maxAbundance;
+            return maxPointCount;
         }
 
         /// <summary>
@@ -813,7 +812,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// </summary>
         internal override bool IsAcceptedBy(ChromatogramFilter filter)
         {
-            return filter.MzOfinterestFilter.Contains(mzOfInterest);
+            return filter.MzOfInterestFilter.Contains(mzOfInterest);
         }
 
         internal override bool IsAcceptedBy(SpectrumFilter filter)

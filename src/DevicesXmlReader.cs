@@ -12,16 +12,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// These lists classify device types. A type in neither list counts as neither MS data nor
         /// a non-MS signal.
         /// </summary>
-        static readonly List<DeviceType> s_MsDevices = new List<DeviceType>();
+        static readonly List<DeviceType> s_msDevices = new List<DeviceType>();
         static readonly List<DeviceType> s_nonMsSignalDevices = new List<DeviceType>();
 
         static DevicesXmlReader()
         {
-            s_MsDevices.Add(DeviceType.IonTrap);
-            s_MsDevices.Add(DeviceType.Quadrupole);
-            s_MsDevices.Add(DeviceType.QuadrupoleTimeOfFlight);
-            s_MsDevices.Add(DeviceType.TandemQuadrupole);
-            s_MsDevices.Add(DeviceType.TimeOfFlight);
+            s_msDevices.Add(DeviceType.IonTrap);
+            s_msDevices.Add(DeviceType.Quadrupole);
+            s_msDevices.Add(DeviceType.QuadrupoleTimeOfFlight);
+            s_msDevices.Add(DeviceType.TandemQuadrupole);
+            s_msDevices.Add(DeviceType.TimeOfFlight);
 
             s_nonMsSignalDevices.Add(DeviceType.AnalogDigitalConverter);
             s_nonMsSignalDevices.Add(DeviceType.ElectronCaptureDetector);
@@ -96,7 +96,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     // A duplicate name-plus-ordinal key throws here, and the whole read fails.
                     m_deviceTable.Add(devInfo.Key, devInfo);
 
-                    if (s_MsDevices.Contains(devInfo.DeviceType))
+                    if (s_msDevices.Contains(devInfo.DeviceType))
                     {
                         m_msDataPresent = true;
                     }

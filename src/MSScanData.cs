@@ -563,24 +563,24 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
         private ScanRecord ReadScanRecord(ref int expectedMzCountPerScan)
         {
-            ScanRecord spectrumInfo   = null;
+            ScanRecord scanRecord   = null;
             int pointLimit      = 0;
             if (this.MoreScanRecordsToRead())
             {
                 int eachScanRecordType  = ScanRecord.ReadScanType(this.scanReader);
-                spectrumInfo      = this.CreateScanRecord(
+                scanRecord      = this.CreateScanRecord(
                                         (MSScanType)eachScanRecordType,
                                         expectedMzCountPerScan);
                 // Load returns this record's point count, and that count is used to raise the
                 // capacity hint for later records.
-                pointLimit  = spectrumInfo.Load(this);
+                pointLimit  = scanRecord.Load(this);
                 if (pointLimit > expectedMzCountPerScan)
                 {
                     expectedMzCountPerScan  = pointLimit;
                 }
-                this.scanRecords.Add(spectrumInfo);
+                this.scanRecords.Add(scanRecord);
             }
-            return spectrumInfo;
+            return scanRecord;
         }
 
         private ScanRecord CreateScanRecord(MSScanType scanType, int mzCapacity)

@@ -90,17 +90,17 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             Dictionary<double, double> mzAbundance = null;
             scanCount = 0;
-            int lastproccessedCycle = 0;
+            int lastProcessedCycle = 0;
             int currentCycle = 0;
             foreach (ScanRecord scanRecord in scanData.ScanRecords)
             {
                 if (specFilter.Includes(scanRecord))
                 {
                     currentCycle = scanRecord.CycleNumber;
-                    if (currentCycle != lastproccessedCycle)
+                    if (currentCycle != lastProcessedCycle)
                     {
                         scanCount++;
-                        lastproccessedCycle = currentCycle;
+                        lastProcessedCycle = currentCycle;
                     }
                     if (mzAbundance == null)
                     {
@@ -147,15 +147,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             double rtValue = specFilter.ScanRange.Min;
             double smallestDiff = double.MaxValue;
             double thisDiff;
-            foreach (ScanRecord ew in scanData.ScanRecords)
+            foreach (ScanRecord scanRecord in scanData.ScanRecords)
             {
-                if (specFilter.IncludesIgnoringRT(ew))
+                if (specFilter.IncludesIgnoringRT(scanRecord))
                 {
-                    thisDiff = Math.Abs(rtValue - ew.ScanTime);
+                    thisDiff = Math.Abs(rtValue - scanRecord.ScanTime);
                     if (thisDiff < smallestDiff)
                     {
                         smallestDiff = thisDiff;
-                        retVal = ew;
+                        retVal = scanRecord;
                     }
                 }
             }
@@ -182,12 +182,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // range.
                 double[] xval = mzAbundance.Keys as double[] ?? new List<double>(mzAbundance.Keys).ToArray();
                 float[] yval = new float[count];
-                List<double> zAbundVal = new List<double>(mzAbundance.Values);
+                List<double> abundances = new List<double>(mzAbundance.Values);
                 for (int i = 0; i < count; i++)
                 {
                     // Dividing the summed abundance by scanCount gives a per-scan average: 900
                     // summed over 3 scans becomes 300.
-                    yval[i] = (float)zAbundVal[i] / scanCount;
+                    yval[i] = (float)abundances[i] / scanCount;
                 }
                 MinMaxRange mmr = new MinMaxRange(xval[0], xval[count - 1]);
                 fxArray.SetData(xval, yval, -1, mmr);
@@ -405,7 +405,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     /// </summary>
     internal class SpectrumFilter : MzFilterBase
     {
-        private DoubleSet mzOfinterestFilter;
+        private DoubleSet mzOfInterestFilter;
         private DoubleRange scanTimeFilter;
         private DoubleRange mzRange;
         private IonPolarity ionPolarity;
@@ -422,7 +422,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             totalScanRange = new MinMaxRange(0d, double.MaxValue);
             scanTimeFilter = new DoubleRange(totalScanRange);
-            mzOfinterestFilter = new DoubleSet();
+            mzOfInterestFilter = new DoubleSet();
             mzRange = new DoubleRange(0d, double.MaxValue);
             SetIonPolarity(IonPolarity.Unknown);
             scanType = MSScanType.MRM;
@@ -436,7 +436,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             totalScanRange = pset.ScanRange != null && pset.ScanRange.Count > 0 ?
                 pset.ScanRange[0] : new MinMaxRange(0d, double.MaxValue);
             scanTimeFilter = new DoubleRange(totalScanRange);
-            mzOfinterestFilter = new DoubleSet(pset.MzOfInterestFilter);
+            mzOfInterestFilter = new DoubleSet(pset.MzOfInterestFilter);
             // A missing or empty mass range leaves m/z bounded only by 0 and double.MaxValue.
             mzRange = pset.MassRange != null && !pset.MassRange.IsEmpty() ?
                 new DoubleRange(pset.MassRange) : new DoubleRange(0d, double.MaxValue);
@@ -463,7 +463,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         }
         internal DoubleSet MzOfInterestFilter
         {
-            get { return mzOfinterestFilter; }
+            get { return mzOfInterestFilter; }
         }
         internal MSScanType ScanType
         {
@@ -473,9 +473,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             get { return scanTypeValue; }
         }
-        internal void AddMzOfinterest(DoubleRange mzOfInterestRange)
+        internal void AddMzOfInterest(DoubleRange mzOfInterestRange)
         {
-            mzOfinterestFilter.Add(mzOfInterestRange);
+            mzOfInterestFilter.Add(mzOfInterestRange);
         }
 
         private void SetIonPolarity(IonPolarity ionPolarity)

@@ -72,19 +72,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
     internal override void AccumulateSpectrum(Dictionary<double, double> spectrum, SpectrumFilter specFilter)
     {
-      double mzOfInterest = 0;
+      double mzValue = 0;
       for (int i = 0; i < mz.Length; i++)
       {
-        if (specFilter.Includes(mzOfInterest = mz[i]))
+        if (specFilter.Includes(mzValue = mz[i]))
         {
           double curAbd = 0;
-          if (spectrum.TryGetValue(mzOfInterest, out curAbd))
+          if (spectrum.TryGetValue(mzValue, out curAbd))
           {
-            spectrum[mzOfInterest] = (curAbd + abundance[i]);
+            spectrum[mzValue] = (curAbd + abundance[i]);
           }
           else
           {
-            spectrum.Add(mzOfInterest, abundance[i]);
+            spectrum.Add(mzValue, abundance[i]);
           }
         }
       }
@@ -144,20 +144,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
     internal override void AccumulateSpectrum(Dictionary<double, double> spectrum, SpectrumFilter specFilter)
     {
-      double mzOfInterest = 0;
+      double mzValue = 0;
       for (int i = 0; i < mz.Length; i++)
       {
-        if (specFilter.Includes(mzOfInterest = mz[i]))
+        if (specFilter.Includes(mzValue = mz[i]))
         {
           double curAbd = 0;
-          if (spectrum.TryGetValue(mzOfInterest, out curAbd))
+          if (spectrum.TryGetValue(mzValue, out curAbd))
           {
             // int abundances are summed as double, so the running total does not overflow int.
-            spectrum[mzOfInterest] = (curAbd + abundance[i]);
+            spectrum[mzValue] = (curAbd + abundance[i]);
           }
           else
           {
-            spectrum.Add(mzOfInterest, abundance[i]);
+            spectrum.Add(mzValue, abundance[i]);
           }
         }
       }
@@ -216,19 +216,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
     internal override void AccumulateSpectrum(Dictionary<double, double> spectrum, SpectrumFilter specFilter)
     {
-      double mzOfInterest = 0;
+      double mzValue = 0;
       for (int i = 0; i < mz.Length; i++)
       {
-        if (specFilter.Includes(mzOfInterest = mz[i]))
+        if (specFilter.Includes(mzValue = mz[i]))
         {
           double curAbd = 0;
-          if (spectrum.TryGetValue(mzOfInterest, out curAbd))
+          if (spectrum.TryGetValue(mzValue, out curAbd))
           {
-            spectrum[mzOfInterest] = (curAbd + abundance[i]);
+            spectrum[mzValue] = (curAbd + abundance[i]);
           }
           else
           {
-            spectrum.Add(mzOfInterest, abundance[i]);
+            spectrum.Add(mzValue, abundance[i]);
           }
         }
       }
@@ -311,26 +311,26 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
     internal override void AccumulateSpectrum(Dictionary<double, double> spectrum, SpectrumFilter specFilter)
     {
-      double mzOfInterest = mzStart;
+      double mzValue = mzStart;
       int index = 0;
       while (index < this.Count)
       {
-        if (specFilter.Includes(mzOfInterest))
+        if (specFilter.Includes(mzValue))
         {
           double curAbd = 0;
-          if (spectrum.TryGetValue(mzOfInterest, out curAbd))
+          if (spectrum.TryGetValue(mzValue, out curAbd))
           {
-            spectrum[mzOfInterest] = (curAbd + this[index]);
+            spectrum[mzValue] = (curAbd + this[index]);
           }
           else
           {
-            spectrum.Add(mzOfInterest, this[index]);
+            spectrum.Add(mzValue, this[index]);
           }
         }
         index++;
         // m/z is built by repeated addition, so after many steps a key can differ in its last bits
         // from mzStart + i × mzStep, and from keys added by other spectra.
-        mzOfInterest += this.mzStep;
+        mzValue += this.mzStep;
       }
     }
 

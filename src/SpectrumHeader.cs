@@ -52,14 +52,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			}
 			m_spectrumId = br.ReadInt32();
 			m_samplingType = (XSamplingType)br.ReadInt32();
-			int xyOrdinateVals = br.ReadInt32();
+			int numValuesPerPoint = br.ReadInt32();
 			// Each point must carry exactly an x and a y value, matching the two
 			// SignalPointValueFormat blocks that follow.
-			if(xyOrdinateVals != 2)
+			if(numValuesPerPoint != 2)
 			{
 				throw new ApplicationException(
 					"Invalid number of values per data point: expected 2, got " +
-					xyOrdinateVals);
+					numValuesPerPoint);
 			}
 			m_xPointValueFormat = new SignalPointValueFormat(br);
 			m_yPointValueFormat = new SignalPointValueFormat(br);

@@ -49,19 +49,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// </summary>
         internal override void AccumulateSpectrum(Dictionary<double, double> spectrum, SpectrumFilter specFilter)
         {
-            double zVal = 0;
+            double mzValue = 0;
             for (int i = 0; i < mz.Length; i++)
             {
-                if (specFilter.Includes(zVal = mz[i]))
+                if (specFilter.Includes(mzValue = mz[i]))
                 {
-                    double dblExist = 0;
-                    if (spectrum.TryGetValue(zVal, out dblExist))
+                    double curAbd = 0;
+                    if (spectrum.TryGetValue(mzValue, out curAbd))
                     {
-                        spectrum[zVal] = dblExist + abundance[i];
+                        spectrum[mzValue] = curAbd + abundance[i];
                     }
                     else
                     {
-                        spectrum.Add(zVal, abundance[i]);
+                        spectrum.Add(mzValue, abundance[i]);
                     }
                 }
             }
@@ -202,19 +202,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
         internal override void AccumulateSpectrum(Dictionary<double, double> spectrum, SpectrumFilter specFilter)
         {
-            double zVal = 0;
+            double mzValue = 0;
             for (int i = 0; i < mz.Length; i++)
             {
-                if (specFilter.Includes(zVal = mz[i]))
+                if (specFilter.Includes(mzValue = mz[i]))
                 {
-                    double dblExist = 0;
-                    if (spectrum.TryGetValue(zVal, out dblExist))
+                    double curAbd = 0;
+                    if (spectrum.TryGetValue(mzValue, out curAbd))
                     {
-                        spectrum[zVal] = dblExist + abundance[i];
+                        spectrum[mzValue] = curAbd + abundance[i];
                     }
                     else
                     {
-                        spectrum.Add(zVal, abundance[i]);
+                        spectrum.Add(mzValue, abundance[i]);
                     }
                 }
             }
