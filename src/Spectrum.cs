@@ -180,7 +180,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 // Keys of a SortedList are ascending, so xval[0] and xval[count - 1] bound the m/z
                 // range.
-                double[] xval = mzAbundance.Keys as double[] ?? new List<double>(mzAbundance.Keys).ToArray();
+                double[] xval = new List<double>(mzAbundance.Keys).ToArray();
                 float[] yval = new float[count];
                 List<double> abundances = new List<double>(mzAbundance.Values);
                 for (int i = 0; i < count; i++)
